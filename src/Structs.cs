@@ -29,6 +29,32 @@ namespace Tobii.InteractionLib
   }
 
   /// <summary>
+  /// Interactor bounds, passed by value to the native side, in the caller's coordinate units.
+  /// </summary>
+  public struct Rectangle
+  {
+    /// <summary>
+    /// Left edge.
+    /// </summary>
+    public float x;
+
+    /// <summary>
+    /// Top edge.
+    /// </summary>
+    public float y;
+
+    /// <summary>
+    /// Width.
+    /// </summary>
+    public float w;
+
+    /// <summary>
+    /// Height.
+    /// </summary>
+    public float h;
+  }
+
+  /// <summary>
   /// Gaze focus data.
   /// </summary>
   public struct GazeFocus
