@@ -21,17 +21,17 @@ namespace Tobii.InteractionLib
 
     /// <summary>
     /// These fields are static so the delegates stay referenced, and cannot be collected, while
-    /// native code holds function pointers to them. Each constructor reassigns them to the same
-    /// static methods, so every instance shares them.
+    /// native code holds function pointers to them. They are created once, so every instance
+    /// shares them and no instance's native side is left with a pointer to a collected delegate.
     /// </summary>
-    private static StaticGazeFocusCallback _gazeFocusCallback;
-    private static StaticGazePointDataCallback _gazePointDataCallback;
-    private static StaticGazeOriginDataCallback _gazeOriginDataCallback;
-    private static StaticPresenceDataCallback _presenceDataCallback;
-    private static StaticHeadPoseDataCallback _headPoseDataCallback;
-    private static StaticResponsiveGazePointDataCallback _responsiveGazePointDataCallback;
-    private static StaticDataStreamCapabilitiesChangedCallback _dataStreamCapabilitiesChangedCallback;
-    private static StaticLoggerCallback _loggerCallback;
+    private static readonly StaticGazeFocusCallback _gazeFocusCallback = OnGazeFocus;
+    private static readonly StaticGazePointDataCallback _gazePointDataCallback = OnGazePointData;
+    private static readonly StaticGazeOriginDataCallback _gazeOriginDataCallback = OnGazeOriginData;
+    private static readonly StaticPresenceDataCallback _presenceDataCallback = OnPresenceData;
+    private static readonly StaticHeadPoseDataCallback _headPoseDataCallback = OnHeadPoseData;
+    private static readonly StaticResponsiveGazePointDataCallback _responsiveGazePointDataCallback = OnResponsiveGazePointData;
+    private static readonly StaticDataStreamCapabilitiesChangedCallback _dataStreamCapabilitiesChangedCallback = OnDataStreamCapabilitiesChanged;
+    private static readonly StaticLoggerCallback _loggerCallback = OnLogMessage;
 
     /// <summary>
     /// Holds a copy of each custom bitmap per weight distribution id. The buffer given to the
@@ -40,20 +40,12 @@ namespace Tobii.InteractionLib
     private ConcurrentDictionary<ulong, byte[]> _weightDistributions = new ConcurrentDictionary<ulong, byte[]>();
 
     /// <summary>
-    /// Every public constructor chains here, so the imports wrapper and the static delegates exist
-    /// before CreateInteractionLib runs.
+    /// Every public constructor chains here, so the imports wrapper exists before
+    /// CreateInteractionLib runs.
     /// </summary>
     private InteractionLibImpl()
     {
       _intlibCImports = new InteractionLibCImports();
-      _gazeFocusCallback = OnGazeFocus;
-      _gazePointDataCallback = OnGazePointData;
-      _gazeOriginDataCallback = OnGazeOriginData;
-      _presenceDataCallback = OnPresenceData;
-      _headPoseDataCallback = OnHeadPoseData;
-      _responsiveGazePointDataCallback = OnResponsiveGazePointData;
-      _dataStreamCapabilitiesChangedCallback = OnDataStreamCapabilitiesChanged;
-      _loggerCallback = OnLogMessage;
     }
 
     internal InteractionLibImpl(FieldOfUse fieldOfUse)

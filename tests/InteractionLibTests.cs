@@ -31,6 +31,20 @@ namespace Tobii.InteractionLib.Tests
     }
 
     [Fact]
+    public void CallbacksOfOneLibOutliveTheCreationOfAnother()
+    {
+      var messages = 0;
+      using (var lib = InteractionLibFactory.CreateInteractionLib(FieldOfUse.Interactive, (level, text) => messages++, LoggingLevel.Debug))
+      {
+        InteractionLibFactory.CreateInteractionLib(FieldOfUse.Interactive).Dispose();
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        lib.CoordinateTransformAddOrUpdateDisplayArea(1920, 1080);
+      }
+      Assert.Equal(2, messages);
+    }
+
+    [Fact]
     public void InteractorCallsFollowTheTransactionRules()
     {
       using (var lib = InteractionLibFactory.CreateInteractionLib(FieldOfUse.Interactive))
