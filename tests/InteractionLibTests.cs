@@ -115,6 +115,8 @@ namespace Tobii.InteractionLib.Tests
     [Fact]
     public void WithoutADeviceCapabilitiesAreUnknownAndUpdatesFindNoDevice()
     {
+      // The samples file is missing, so there is no device.
+      EyeTrackerTests.UseSamples(null);
       using (var lib = InteractionLibFactory.CreateInteractionLib(FieldOfUse.Interactive))
       {
         foreach (StreamType stream in Enum.GetValues(typeof(StreamType)))
