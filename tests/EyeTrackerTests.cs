@@ -3,13 +3,14 @@ using Xunit;
 // The tests share EYE_TRACKER_SAMPLES, so none runs beside another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace Tobii.InteractionLib.Tests
+namespace InteractionLib.Tests
 {
   using System;
   using System.Collections.Generic;
   using System.IO;
   using System.Linq;
   using System.Runtime.InteropServices;
+  using Tobii.InteractionLib;
 
   public class EyeTrackerTests
   {

@@ -1,8 +1,9 @@
-namespace Tobii.InteractionLib.Tests
+namespace InteractionLib.Tests
 {
   using System;
   using System.Collections.Generic;
   using System.Diagnostics;
+  using Tobii.InteractionLib;
   using Xunit;
 
   public class InteractionLibTests
