@@ -237,14 +237,22 @@ int il_set_display_density(Lib *lib, float x_units_per_mm, float y_units_per_mm)
 
 /* Interactors: calls change the pending list, which replaces the committed one at Commit. */
 
+/* Room for count interactors, doubling the capacity as it grows. */
+static bool reserve(InteractorList *list, int count) {
+  Interactor *items;
+  int capacity = list->capacity * 2 > count ? list->capacity * 2 : count;
+  if (count <= list->capacity)
+    return true;
+  if (!(items = realloc(list->items, capacity * sizeof *items)))
+    return false;
+  list->items = items;
+  list->capacity = capacity;
+  return true;
+}
+
 static bool copy_list(InteractorList *to, const InteractorList *from) {
-  if (to->capacity < from->count) {
-    Interactor *items = realloc(to->items, from->count * sizeof *items);
-    if (!items)
-      return false;
-    to->items = items;
-    to->capacity = from->count;
-  }
+  if (!reserve(to, from->count))
+    return false;
   if (from->count)
     memcpy(to->items, from->items, from->count * sizeof *to->items);
   to->count = from->count;
@@ -291,14 +299,8 @@ int il_add_or_update_interactor(Lib *lib, uint64_t id, Rectangle bounds, float z
   if (!lib->in_transaction)
     return ErrorNotInTransaction;
   if (!(it = find_interactor(list, id))) {
-    if (list->count == list->capacity) {
-      int capacity = list->capacity ? list->capacity * 2 : 8;
-      Interactor *items = realloc(list->items, capacity * sizeof *items);
-      if (!items)
-        return AllocationFailed;
-      list->items = items;
-      list->capacity = capacity;
-    }
+    if (!reserve(list, list->count + 1))
+      return AllocationFailed;
     it = &list->items[list->count++];
     memset(it, 0, sizeof *it);
     it->id = id;
