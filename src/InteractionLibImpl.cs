@@ -74,6 +74,8 @@ namespace Tobii.InteractionLib
       var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _interactionLibImplInstance);
       if (result != Result.Ok)
       {
+        // Frees the handle allocated above, which would otherwise root this object forever.
+        Dispose();
         throw new IL_Exception(result);
       }
     }
@@ -100,6 +102,8 @@ namespace Tobii.InteractionLib
       var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _interactionLibImplInstance, adapter_functions);
       if (result != Result.Ok)
       {
+        // Frees the handle allocated above, which would otherwise root this object forever.
+        Dispose();
         throw new IL_Exception(result);
       }
     }
