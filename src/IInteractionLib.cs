@@ -34,16 +34,16 @@ namespace Tobii.InteractionLib
   /// <summary>
   /// Delegate for recieving head pose updates.
   /// </summary>
-  /// <param name="gazePointData">HeadPoseData data.</param>
+  /// <param name="headPoseData">HeadPoseData data.</param>
   [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-  public delegate void HeadPoseDataCallback(HeadPoseData gazePointData);
+  public delegate void HeadPoseDataCallback(HeadPoseData headPoseData);
 
   /// <summary>
   /// Delegate for recieving responsive gaze point updates.
   /// </summary>
-  /// <param name="gazePointData">ResponsiveGazePointData data.</param>
+  /// <param name="responsiveGazePointData">ResponsiveGazePointData data.</param>
   [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-  public delegate void ResponsiveGazePointDataCallback(ResponsiveGazePointData gazePointData);
+  public delegate void ResponsiveGazePointDataCallback(ResponsiveGazePointData responsiveGazePointData);
 
   /// <summary>
   /// Delegate for Data Stream Capabilities Changed.

@@ -265,10 +265,10 @@ namespace Tobii.InteractionLib
   /// <summary>
   /// Callback registered when head pose changes.
   /// </summary>
-  /// <param name="gazePointData">A <see cref="HeadPoseData"/> instance.</param>
+  /// <param name="headPoseData">A <see cref="HeadPoseData"/> instance.</param>
   /// <param name="context">The context that was registered in the <see cref="StaticHeadPoseDataCallback"/></param>
   [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-  public delegate void StaticHeadPoseDataCallback(HeadPoseData gazePointData, System.IntPtr context);
+  public delegate void StaticHeadPoseDataCallback(HeadPoseData headPoseData, System.IntPtr context);
 
   /// <summary>
   /// Responsive Gaze point data.
@@ -299,10 +299,10 @@ namespace Tobii.InteractionLib
   /// <summary>
   /// Callback registered when responsive gaze point changes.
   /// </summary>
-  /// <param name="gazePointData">A <see cref="ResponsiveGazePointData"/> instance.</param>
+  /// <param name="responsiveGazePointData">A <see cref="ResponsiveGazePointData"/> instance.</param>
   /// <param name="context">The context that was registered in the <see cref="StaticResponsiveGazePointDataCallback"/></param>
   [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-  public delegate void StaticResponsiveGazePointDataCallback(ResponsiveGazePointData gazePointData, System.IntPtr context);
+  public delegate void StaticResponsiveGazePointDataCallback(ResponsiveGazePointData responsiveGazePointData, System.IntPtr context);
 
   /// <summary>
   /// Logger levels.
