@@ -80,17 +80,17 @@ namespace Tobii.InteractionLib
       }
     }
 
-    internal InteractionLibImpl(FieldOfUse fieldOfUse, IntPtr adapter_functions)
+    internal InteractionLibImpl(FieldOfUse fieldOfUse, IntPtr adapterFunctions)
         : this()
     {
-      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, adapter_functions);
+      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, adapterFunctions);
       if (result != Result.Ok)
       {
         throw new IL_Exception(result);
       }
     }
 
-    internal InteractionLibImpl(FieldOfUse fieldOfUse, LoggerCallback logger, LoggingLevel level, IntPtr adapter_functions)
+    internal InteractionLibImpl(FieldOfUse fieldOfUse, LoggerCallback logger, LoggingLevel level, IntPtr adapterFunctions)
         : this()
     {
       // Same ordering as the logger-only constructor: the context handle is allocated before the
@@ -99,7 +99,7 @@ namespace Tobii.InteractionLib
 
       _logger = logger;
 
-      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _interactionLibImplInstance, adapter_functions);
+      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _interactionLibImplInstance, adapterFunctions);
       if (result != Result.Ok)
       {
         // Frees the handle allocated above, which would otherwise root this object forever.
@@ -108,9 +108,9 @@ namespace Tobii.InteractionLib
       }
     }
 
-    public Result SetAdapter(IntPtr adapter_functions)
+    public Result SetAdapter(IntPtr adapterFunctions)
     {
-      return _intlibCImports.SetAdapter(_interaction_lib_obj, adapter_functions);
+      return _intlibCImports.SetAdapter(_interaction_lib_obj, adapterFunctions);
     }
 
     public Result CoordinateTransformAddOrUpdateDisplayArea(float widthUserUnits, float heightUserUnits, float widthVirtualUnits = 0.0f, float heightVirtualUnits = 0.0f, float xOriginVirtualUnits = 0.0f, float yOriginVirtualUnits = 0.0f, string virtualDisplayAreaId = "")
