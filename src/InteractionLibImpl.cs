@@ -15,7 +15,7 @@ namespace Tobii.InteractionLib
     private readonly object _eventLock = new object();
 
     private InteractionLibCImports _intlibCImports;
-    private IntPtr _interactionLibImplInstance = IntPtr.Zero;
+    private IntPtr _instanceHandle = IntPtr.Zero;
     private IntPtr _interaction_lib_obj;
     private LoggerCallback _logger;
 
@@ -63,7 +63,7 @@ namespace Tobii.InteractionLib
     internal InteractionLibImpl(FieldOfUse fieldOfUse, LoggerCallback logger, LoggingLevel level)
         : this()
     {
-      // The handle must exist before creation because _interactionLibImplInstance is the logger
+      // The handle must exist before creation because _instanceHandle is the logger
       // context. With IntPtr.Zero, GCHandle.FromIntPtr in OnLogMessage would throw.
       EnsureHandleIsAllocated();
 
@@ -71,7 +71,7 @@ namespace Tobii.InteractionLib
       // side logs from.
       _logger = logger;
 
-      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _interactionLibImplInstance);
+      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _instanceHandle);
       if (result != Result.Ok)
       {
         // Frees the handle allocated above, which would otherwise root this object forever.
@@ -99,7 +99,7 @@ namespace Tobii.InteractionLib
 
       _logger = logger;
 
-      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _interactionLibImplInstance, adapterFunctions);
+      var result = _intlibCImports.CreateInteractionLib(out _interaction_lib_obj, fieldOfUse, _loggerCallback, level, _instanceHandle, adapterFunctions);
       if (result != Result.Ok)
       {
         // Frees the handle allocated above, which would otherwise root this object forever.
@@ -240,7 +240,7 @@ namespace Tobii.InteractionLib
           EnsureHandleIsAllocated();
           // This runs on every add, not only the first, and always passes the same static callback
           // and context.
-          var result = _intlibCImports.SubscribeGazeFocusEvents(_interaction_lib_obj, _gazeFocusCallback, _interactionLibImplInstance);
+          var result = _intlibCImports.SubscribeGazeFocusEvents(_interaction_lib_obj, _gazeFocusCallback, _instanceHandle);
           if (result != Result.Ok)
           {
             throw new IL_Exception(result);
@@ -287,7 +287,7 @@ namespace Tobii.InteractionLib
           this.GazePointDataEventInternal += value;
           // The handle is needed as the context before the native subscribe.
           EnsureHandleIsAllocated();
-          var result = _intlibCImports.SubscribeGazePointData(_interaction_lib_obj, _gazePointDataCallback, _interactionLibImplInstance);
+          var result = _intlibCImports.SubscribeGazePointData(_interaction_lib_obj, _gazePointDataCallback, _instanceHandle);
           if (result != Result.Ok)
           {
             throw new IL_Exception(result);
@@ -331,7 +331,7 @@ namespace Tobii.InteractionLib
         {
           this.GazeOriginDataEventInternal += value;
           EnsureHandleIsAllocated();
-          var result = _intlibCImports.SubscribeGazeOriginData(_interaction_lib_obj, _gazeOriginDataCallback, _interactionLibImplInstance);
+          var result = _intlibCImports.SubscribeGazeOriginData(_interaction_lib_obj, _gazeOriginDataCallback, _instanceHandle);
           if (result != Result.Ok)
           {
             throw new IL_Exception(result);
@@ -375,7 +375,7 @@ namespace Tobii.InteractionLib
         {
           this.PresenceDataEventInternal += value;
           EnsureHandleIsAllocated();
-          var result = _intlibCImports.SubscribePresenceData(_interaction_lib_obj, _presenceDataCallback, _interactionLibImplInstance);
+          var result = _intlibCImports.SubscribePresenceData(_interaction_lib_obj, _presenceDataCallback, _instanceHandle);
           if (result != Result.Ok)
           {
             throw new IL_Exception(result);
@@ -419,7 +419,7 @@ namespace Tobii.InteractionLib
         {
           this.HeadPoseDataEventInternal += value;
           EnsureHandleIsAllocated();
-          var result = _intlibCImports.SubscribeHeadPoseData(_interaction_lib_obj, _headPoseDataCallback, _interactionLibImplInstance);
+          var result = _intlibCImports.SubscribeHeadPoseData(_interaction_lib_obj, _headPoseDataCallback, _instanceHandle);
           if (result != Result.Ok)
           {
             throw new IL_Exception(result);
@@ -463,7 +463,7 @@ namespace Tobii.InteractionLib
         {
           this.ResponsiveGazePointDataEventInternal += value;
           EnsureHandleIsAllocated();
-          var result = _intlibCImports.SubscribeResponsiveGazePointData(_interaction_lib_obj, _responsiveGazePointDataCallback, _interactionLibImplInstance);
+          var result = _intlibCImports.SubscribeResponsiveGazePointData(_interaction_lib_obj, _responsiveGazePointDataCallback, _instanceHandle);
           if (result != Result.Ok)
           {
             throw new IL_Exception(result);
@@ -510,7 +510,7 @@ namespace Tobii.InteractionLib
         {
           this.DataStreamCapabilitiesChangedEventInternal += value;
           EnsureHandleIsAllocated();
-          var result = _intlibCImports.SubscribeDataStreamCapabilitiesChanged(_interaction_lib_obj, _dataStreamCapabilitiesChangedCallback, _interactionLibImplInstance);
+          var result = _intlibCImports.SubscribeDataStreamCapabilitiesChanged(_interaction_lib_obj, _dataStreamCapabilitiesChangedCallback, _instanceHandle);
           if (result != Result.Ok)
           {
             throw new IL_Exception(result);
@@ -595,11 +595,11 @@ namespace Tobii.InteractionLib
 
         // The handle exists only after a logging constructor or an event subscription, so zero
         // means there is nothing to free.
-        if (_interactionLibImplInstance != IntPtr.Zero)
+        if (_instanceHandle != IntPtr.Zero)
         {
           // This comes after the native destroy, so the context the native side holds stays valid
           // until the native object is gone.
-          GCHandle.FromIntPtr(_interactionLibImplInstance).Free();
+          GCHandle.FromIntPtr(_instanceHandle).Free();
         }
 
         _isDisposed = true;
@@ -629,12 +629,12 @@ namespace Tobii.InteractionLib
     {
       // This allocates at most once per instance. A Normal handle roots this object, so the
       // finalizer cannot run while the handle is held. Only Dispose frees it.
-      if (_interactionLibImplInstance == IntPtr.Zero)
+      if (_instanceHandle == IntPtr.Zero)
       {
         // We need to keep an object instance around since the callbacks only accept static functions.
         GCHandle thisObject = GCHandle.Alloc(this, GCHandleType.Normal);
         // This IntPtr is the context passed to every native subscription and to the logger.
-        _interactionLibImplInstance = GCHandle.ToIntPtr(thisObject);
+        _instanceHandle = GCHandle.ToIntPtr(thisObject);
       }
     }
   }
